@@ -1,8 +1,12 @@
 namespace GALREVAN.AdsMng.ExtendAPIs;
 
+using GALREVAN.AdsMng.ExtendBusiness;
+using GALREVAN.AdsMng.ExtendEntities;
+using GALREVAN.Framework.ApiUtils.Utils;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.HttpsPolicy;
+using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
@@ -22,10 +26,15 @@ public class Startup
         // on the controllers.
         services.AddControllers();
         services.AddApiVersioning();
+        services.AddDbContext<ExtendDbContext>(options => options.UseSqlite(Configuration.GetConnectionString("AdsMng")));
+        services.AddScoped<IETLAdsStatisticService, ETLAdsStatisticService>();
+        services.AddScoped<IHttpRequestHelper, HttpRequestHelper>();
     }
 
-    public void Configure(IApplicationBuilder app, IWebHostEnvironment env)
+    public void Configure(IApplicationBuilder app, IWebHostEnvironment env, ExtendDbContext dbContext)
     {
+        dbContext.Database.EnsureCreated();
+
         if (env.IsDevelopment())
         {
             app.UseDeveloperExceptionPage();
