@@ -130,7 +130,7 @@ public class AdsStatisticController : ApiControllerBase
             // once closed, as MemoryStream does.
             stream.Close();
 
-            var fileName = $"{"hop-dong-quang-cao"}.docx";
+            var fileName = "hop-dong-quang-cao.docx";
             return File(stream.ToArray(), "application/vnd.openxmlformats-officedocument.wordprocessingml.document", fileName);
 
         });
@@ -146,7 +146,7 @@ public class AdsStatisticController : ApiControllerBase
 
             stream.Close();
 
-            var fileName = $"{"thanh-ly-hop-dong-quang-cao"}.docx";
+            var fileName = "thanh-ly-hop-dong-quang-cao.docx";
             return File(stream.ToArray(), "application/vnd.openxmlformats-officedocument.wordprocessingml.document", fileName);
 
         });
@@ -162,7 +162,7 @@ public class AdsStatisticController : ApiControllerBase
 
         stream.Close();
 
-        var fileName = $"{"mau-hop-dong-quang-cao"}.docx";
+        var fileName = "mau-hop-dong-quang-cao.docx";
         return File(stream.ToArray(), "application/vnd.openxmlformats-officedocument.wordprocessingml.document", fileName);
     }
 
@@ -174,7 +174,7 @@ public class AdsStatisticController : ApiControllerBase
 
         stream.Close();
 
-        var fileName = $"{"mau-thanh-ly-hop-dong-quang-cao"}.docx";
+        var fileName = "mau-thanh-ly-hop-dong-quang-cao.docx";
         return File(stream.ToArray(), "application/vnd.openxmlformats-officedocument.wordprocessingml.document", fileName);
     }
 }
